@@ -47,8 +47,9 @@ public abstract class GameScreen : Messenger
 		fadeAlpha = 0.0f;
 		
 		// Cleared so the callback waits for a fully black frame to be drawn after this fade
-		// starts.
+		// starts, and is then called once for this fade.
 		hadBlackRender = false;
+		calledCallback = false;
 	}
 	
 	public virtual void ForceMove(Vector2 pos){
@@ -82,7 +83,6 @@ public abstract class GameScreen : Messenger
 				// OnFadedOut is called only after a frame drawn fully black, so the switch is
 				// never seen mid-fade.
 				hadBlackRender = true;
-				calledCallback = false;
 				drawAlpha = 1.0f;
 			}
 			else

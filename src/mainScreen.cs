@@ -156,7 +156,7 @@ public class MainScreen : GameScreen
 		{
 			int	flags = game.dest.destFlags[ idx ];
 
-			if ( ( flags & DestinationPositions.DESTPOS_FLAG_FREE ) > 0 )
+			if ( ( flags & Destinations.FLAG_START ) > 0 )
 			{
 				numFree++;
 			}
@@ -176,7 +176,7 @@ public class MainScreen : GameScreen
 		{
 			int	flags = game.dest.destFlags[ idx ];
 
-			if ( ( flags & DestinationPositions.DESTPOS_FLAG_FREE ) > 0 )
+			if ( ( flags & Destinations.FLAG_START ) > 0 )
 			{
 				if ( chosenFree <= 0 )
 				{
