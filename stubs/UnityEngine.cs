@@ -223,7 +223,14 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static string persistentDataPath { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "StuntCar");
+		static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "StuntCar");
+
+		// As in Unity, the folder is there to write in; the host may point it elsewhere.
+		public static string persistentDataPath
+		{
+			get { return Directory.CreateDirectory(dataPath).FullName; }
+			set { dataPath = value; }
+		}
 
 		/// <summary>
 		/// Set by Quit; the host ends the program when it sees it.
@@ -340,7 +347,6 @@ namespace UnityEngine
 		public static void SetString(string key, string value)
 		{
 			Values[key] = value;
-			Directory.CreateDirectory(Application.persistentDataPath);
 			List<string> lines = new List<string>();
 			foreach (KeyValuePair<string, string> pair in values)
 				lines.Add(pair.Key + "=" + pair.Value);
