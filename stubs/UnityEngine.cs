@@ -223,7 +223,7 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "StuntCar");
+		static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "StuntCar");
 
 		// As in Unity, the folder is there to write in; the host may point it elsewhere.
 		public static string persistentDataPath
