@@ -1,7 +1,8 @@
 // The host program: it does Unity's part for the game. It makes the game behaviour as Unity would,
 // then takes one command a line, as a player's touches and keys and as the car's physics:
 //   wait SECONDS          run frames of 1/30 s
-//   click BUTTON          touch a button in the next frame
+//   click BUTTON          touch a button in the next frame; a path of names joined by "/", each
+//                         found inside the one before it, picks one of several of that name
 //   key KEYCODE           press a key in the next frame
 //   axis NAME VALUE       hold an input axis at a value
 //   car FIELD VALUE...    set a field of GameControlManager.carValues (three numbers for a vector)
@@ -54,7 +55,12 @@ public static class Host
 				EngineLoop.RunFrame(FRAME_TIME);
 			return string.Empty;
 		case "click":
-			Priralin.UIControl_Button button = game.The.ui.FindControl<Priralin.UIControl_Button>(words[1], true);
+			// A path of names, each found inside the one before it, as in option_1/opt_minus_button.
+			string[] path = words[1].Split('/');
+			Priralin.UIControl parent = game.The.ui;
+			for (int i = 0; i < path.Length - 1 && parent != null; ++i)
+				parent = parent.FindControl<Priralin.UIControl>(path[i], true);
+			Priralin.UIControl_Button button = parent == null ? null : parent.FindControl<Priralin.UIControl_Button>(path[path.Length - 1], true);
 			if (button == null)
 				return "no button " + words[1] + "\n";
 			button.Press();
