@@ -222,7 +222,7 @@ public class Destinations
 		forward = rotation * forward;
 		// After at least one pick, heading is taken from the car's movement since the last call
 		// instead of its rotation.
-		if (previousPointIdx > 0)
+		if (previousPointIdx >= 0)
 		{
 			forward = position - lastCheckPos;
 		}

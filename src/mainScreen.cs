@@ -771,9 +771,9 @@ public class MainScreen : GameScreen
 
 		if ( ( buttonFlip != null ) && buttonFlip.ClickedOnce() )
 		{
-			// Resets the car onto the last checkpoint, facing the current one, only when
-			// previousPointIdx is above 0. Otherwise the car is reset in place.
-			if ( game.dest.previousPointIdx > 0 )
+			// Resets the car onto the last checkpoint, facing the current one, once there is one
+			// (previousPointIdx is not -1). Otherwise the car is reset in place.
+			if ( game.dest.previousPointIdx >= 0 )
 			{
 				Vector3	dirVec = game.dest.destPositions[ game.dest.checkPointIdx ] - game.dest.lastCheckPos;
 				dirVec.y = 0.0f;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -223,6 +224,16 @@ public class ModesTests
 		Assert.Equal(last, GameControlManager.carValues.position);
 		Assert.True(Vector3.Dot(facing, toNext) > 0.999f);
 		Assert.True(GameControlManager.Reset);
+
+		// A race started on point 0 has that point for its last checkpoint too.
+		Play.Start();
+		game.LOCAL_DESTINATIONS = true;
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, "Destinations.txt"), "2\nIndex : 0\n0,20,0\n0,90,0\n1\nIndex : 1\n100,20,0\n0,0,0\n0\n");
+		Host.Start();
+		PlayerPrefs.SetInt("Challenge_Unlocked", 1);
+		Play.Do("wait 1\nclick buttonRace\nwait 0.5\ncar position 40 5 40\ncar eulerRotation 0 0 180\nclick buttonFlip");
+		Assert.Equal(new Vector3(0.0f, 20.0f, 0.0f), GameControlManager.carValues.position);
+		Assert.Equal(90.0f, GameControlManager.carValues.eulerRotation.y, 3);
 	}
 
 	[Fact]
