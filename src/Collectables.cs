@@ -212,6 +212,10 @@ public class Collectables
 			}
 		}
 		
+		// With no barrels there is nothing to delete, and saving would write a count of -1.
+		if (bestIdx < 0)
+			return;
+		
 		// Entities are removed before reloading because the reload replaces the entities array and
 		// would lose track of them.
 		StopRenderAll();

@@ -391,8 +391,8 @@ public class Destinations
 				numOptions++;
 			}
 		}
-		//Now just loop till we get one
-		while (choiceIdx < 0)
+		//Now just loop till we get one, if there is one; with none the current checkpoint stays
+		while (choiceIdx < 0 && numOptions > 0)
 			choiceIdx = chosen[UnityEngine.Random.Range(0, numChoices)];
 		
 		if (game.DEBUG_DESTINATIONS)
@@ -441,6 +441,10 @@ public class Destinations
 				maxSqr = sqr;
 			}
 		}
+		
+		// With no points there is nothing to delete, and saving would write a count of -1.
+		if (bestIdx < 0)
+			return;
 		
 		StopRenderAll();
 		SaveRemoveDestinations(bestIdx);

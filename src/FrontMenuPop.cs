@@ -76,6 +76,7 @@ public class FrontMenuPop : SlideOn
 			game.mainScreen.gameType = 1;
 			
 			choice = CHOICE_GAME;
+			displaying = false;
 			StartSlideOut();
 		}
 		else if (buttonRace != null && buttonRace.ClickedOnce() && game.mainScreen.IsChallengeUnlocked())
@@ -83,6 +84,7 @@ public class FrontMenuPop : SlideOn
 			game.mainScreen.gameType = 2;
 			
 			choice = CHOICE_GAME;
+			displaying = false;
 			StartSlideOut();
 		}
 		else if (buttonFree != null && buttonFree.ClickedOnce() && game.mainScreen.IsFreerideUnlocked())
@@ -90,6 +92,7 @@ public class FrontMenuPop : SlideOn
 			game.mainScreen.gameType = 3;
 			
 			choice = CHOICE_GAME;
+			displaying = false;
 			StartSlideOut();
 		}
 		

@@ -88,6 +88,7 @@ public class GameOverPop : SlideOn
 		if (buttonRetry != null && buttonRetry.ClickedOnce())
 		{
 			choice = CHOICE_RESTART;
+			displaying = false;
 			StartSlideOut();
 		}
 		else if (buttonExit != null && buttonExit.ClickedOnce())
@@ -96,6 +97,7 @@ public class GameOverPop : SlideOn
 			game.mainScreen.gameType = -1;
 			
 			choice = CHOICE_EXIT;
+			displaying = false;
 			StartSlideOut();
 		}
 		
@@ -105,6 +107,7 @@ public class GameOverPop : SlideOn
 			game.mainScreen.gameType = -1;
 			
 			choice = CHOICE_EXIT;
+			displaying = false;
 			StartSlideOut();
 		}
 	}

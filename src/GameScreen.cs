@@ -134,10 +134,8 @@ public abstract class GameScreen : Messenger
 		}
 		else if (fadeInTime > 0.0f)
 		{
-			// This divides by fadeOutTime, which FadeIn sets to -1, so the result is fadeInTime
-			// minus elapsed time; alpha reaches 0 only once the full fadeInTime in seconds has
-			// passed.
-			float normalisedTime = (currentFadeTime - fadeInTime) / fadeOutTime;
+			// Alpha goes from 1 to 0 over fadeInTime.
+			float normalisedTime = (fadeInTime - currentFadeTime) / fadeInTime;
 			fadeAlpha = normalisedTime;
 			currentFadeTime += elapsed;
 			if (currentFadeTime > fadeInTime)

@@ -51,11 +51,13 @@ public class PausePop : SlideOn
 		
 		if ((buttonResume != null && buttonResume.ClickedOnce()) || Input.GetKeyDown(KeyCode.Escape))
 		{
+			displaying = false;
 			StartSlideOut();
 		}
 		else if (buttonExit != null && buttonExit.ClickedOnce())
 		{
 			game.mainScreen.gameType = MainScreen.GAMETYPE_MAINMENU;
+			displaying = false;
 			StartSlideOut();
 		}
 	}

@@ -64,6 +64,7 @@ public class StatsPopup : SlideOn
 	{
 		if ( ( ( buttonBack != null ) && buttonBack.ClickedOnce() ) || Input.GetKeyDown(KeyCode.Escape) )
 		{
+			displaying = false;
 			StartSlideOut();
 		}
 	}

@@ -50,11 +50,13 @@ public class HelpPopup : SlideOn
 	{
 		if ( ( buttonBack != null ) && buttonBack.ClickedOnce() )
 		{
+			displaying = false;
 			StartSlideOut();
 		}
 
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
+			displaying = false;
 			StartSlideOut();
 		}
 	}

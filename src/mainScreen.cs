@@ -1198,7 +1198,7 @@ public class MainScreen : GameScreen
 				{
 					AddTextRequest( "Time Low!" );
 
-					timeText.info.color = "217,169,20,255";	
+					timeText.info.color = "255,0,0,255";	
 
 					checkLowtime = false;
 				}

@@ -18,7 +18,7 @@ public class OptionsPop : SlideOn
 
 	/// <summary>
 	/// Indexed by the OPTION_ constants. Entries stay null until AddControls runs, and
-	/// CheckOptionButtons skips any that are missing.
+	/// CheckOptionButtons and FillOptionText skip any that are missing.
 	/// </summary>
 	private Priralin.UIControl_Container[]	optionEntries = new Priralin.UIControl_Container[ NUM_OPTIONS ];
 
@@ -50,6 +50,9 @@ public class OptionsPop : SlideOn
 
 	public void FillOptionText( int idx )
 	{
+		if ( optionEntries[ idx ] == null )
+			return;
+
 		Priralin.UIControl_Label	text = optionEntries[ idx ].FindControl<Priralin.UIControl_Label>( "option_value", true );
 		if ( text == null )
 			return;
@@ -144,11 +147,13 @@ public class OptionsPop : SlideOn
 	{
 		if ( ( buttonBack != null ) && buttonBack.ClickedOnce() )
 		{
+			displaying = false;
 			StartSlideOut();
 		}
 		
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
+			displaying = false;
 			StartSlideOut();
 		}
 

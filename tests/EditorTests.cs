@@ -16,7 +16,8 @@ public class EditorTests
 		game.LOCAL_DESTINATIONS = true;
 		game.DEBUG_DESTINATIONS = true;
 		Host.Start();
-		Play.Do("wait 1\nclick buttonAttack\nwait 0.5");
+		Play.Do("wait 1\nclick buttonAttack\nwait 0.5\nkey D\nwait 2");
+		Assert.False(System.IO.File.Exists(Path.Combine(Application.persistentDataPath, "Destinations.txt")));
 		Play.Do("car position 10 5 10\ncar eulerRotation 0 45 0\naxis Jump 1\nwait 1\naxis Jump 0");
 		Play.Do("car position 50 5 10\ncar eulerRotation 0 0 0\naxis Fire2 1\nwait 1.5\naxis Fire2 0");
 		Play.Do("car position 90 5 10\naxis Fire3 1\nwait 2\naxis Fire3 0");
@@ -44,7 +45,8 @@ public class EditorTests
 		Play.Start();
 		game.LOCAL_COLLECABLES = true;
 		Host.Start();
-		Play.Do("wait 1\nclick buttonAttack\nwait 0.5");
+		Play.Do("wait 1\nclick buttonAttack\nwait 0.5\nkey D\nwait 2.1");
+		Assert.False(System.IO.File.Exists(Path.Combine(Application.persistentDataPath, "Collectables.txt")));
 		Play.Do("car position 10 5 10\ncar eulerRotation 0 0 0\nkey B\nwait 2.1\ncar position 60 5 10\nkey B\nwait 2.1");
 
 		Assert.Equal(new[] { "2", "Index : 0", "10,5,10", "0,0,0", "0", "Index : 1", "60,5,10", "0,0,0", "0" }, File("Collectables.txt"));

@@ -163,7 +163,9 @@ public class PopupTests
 		Assert.Null(game.mainScreen.drivingHud);
 
 		game.mainScreen.FadeIn(0.5f);
-		Play.Do("wait 0.6");
+		Play.Do("wait 0.25");
+		Assert.Equal(0.6f, GUI.drawn[0].Value.a, 2);
+		Play.Do("wait 0.35");
 		Assert.Empty(GUI.drawn);
 	}
 }
