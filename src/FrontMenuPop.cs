@@ -44,9 +44,9 @@ public class FrontMenuPop : SlideOn
 		buttonFree = game.The.ui.FindControl<Priralin.UIControl_Button>("buttonFree", true);
 		
 		if (!game.mainScreen.IsChallengeUnlocked())
-			buttonRace.SetTextInChildLabels("Locked (" + 12000 + " points)");
+			buttonRace.SetTextInChildLabels("Locked (" + MainScreen.UNLOCK_CHALLENGE_POINTS + " points)");
 		if (!game.mainScreen.IsFreerideUnlocked())
-			buttonFree.SetTextInChildLabels("Locked (" + 40 + " checkpoints)");
+			buttonFree.SetTextInChildLabels("Locked (" + MainScreen.UNLOCK_FREERIDE_CHECKPOINTS + " checkpoints)");
 	}
 	
 	public override void FinishedSlideIn()
@@ -72,8 +72,7 @@ public class FrontMenuPop : SlideOn
 		//Buttons have been suplied
 		if (buttonAttack != null && buttonAttack.ClickedOnce())
 		{
-			// gameType values used here are 1, 2 and 3, one per button.
-			game.mainScreen.gameType = 1;
+			game.mainScreen.gameType = MainScreen.GAMETYPE_SCOREATTACK;
 			
 			choice = CHOICE_GAME;
 			displaying = false;
@@ -81,7 +80,7 @@ public class FrontMenuPop : SlideOn
 		}
 		else if (buttonRace != null && buttonRace.ClickedOnce() && game.mainScreen.IsChallengeUnlocked())
 		{
-			game.mainScreen.gameType = 2;
+			game.mainScreen.gameType = MainScreen.GAMETYPE_RACE;
 			
 			choice = CHOICE_GAME;
 			displaying = false;
@@ -89,7 +88,7 @@ public class FrontMenuPop : SlideOn
 		}
 		else if (buttonFree != null && buttonFree.ClickedOnce() && game.mainScreen.IsFreerideUnlocked())
 		{
-			game.mainScreen.gameType = 3;
+			game.mainScreen.gameType = MainScreen.GAMETYPE_FREERIDE;
 			
 			choice = CHOICE_GAME;
 			displaying = false;

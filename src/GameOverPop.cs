@@ -93,8 +93,8 @@ public class GameOverPop : SlideOn
 		}
 		else if (buttonExit != null && buttonExit.ClickedOnce())
 		{
-			// gameType -1 is set before unpausing, on both the Exit button and Escape.
-			game.mainScreen.gameType = -1;
+			// The menu game type is set before unpausing, on both the Exit button and Escape.
+			game.mainScreen.gameType = MainScreen.GAMETYPE_MAINMENU;
 			
 			choice = CHOICE_EXIT;
 			displaying = false;
@@ -104,7 +104,7 @@ public class GameOverPop : SlideOn
 		// Escape acts like Exit, even in a frame where Retry was also clicked.
 		if (Input.GetKeyDown(KeyCode.Escape))
 		{
-			game.mainScreen.gameType = -1;
+			game.mainScreen.gameType = MainScreen.GAMETYPE_MAINMENU;
 			
 			choice = CHOICE_EXIT;
 			displaying = false;
