@@ -196,19 +196,17 @@ public class Collectables
 	
 	public void DeleteNearestTo(Vector3 pos)
 	{
-		float maxSqr = 1000000000000.0f;
+		float bestDist = 1000000000000.0f;
 		int bestIdx = -1;
 		
 		for (int i = 0; i < collectPositions.Length; ++i)
 		{
 			Vector3 diff = collectPositions[i] - pos;
-			// This is the plain distance, not the squared one; the nearest index comes out the
-			// same either way.
-			float sqr = diff.magnitude;
-			if (sqr < maxSqr)
+			float dist = diff.magnitude;
+			if (dist < bestDist)
 			{
 				bestIdx = i;
-				maxSqr = sqr;
+				bestDist = dist;
 			}
 		}
 		

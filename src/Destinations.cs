@@ -265,7 +265,7 @@ public class Destinations
 	/// Returns numScores indices sorted by score, lowest first, with -1 in unused slots. Lower is
 	/// better.
 	/// </summary>
-	public int[] GetBestIdxs(int numScores, Vector3 position, Vector3 forwardsDirection, float cuffoff = 10000000000.0f)
+	public int[] GetBestIdxs(int numScores, Vector3 position, Vector3 forwardsDirection, float cutoff = 10000000000.0f)
 	{
 		float[] maxes = new float[numScores];
 		int[] chosen = new int[numScores];
@@ -321,9 +321,9 @@ public class Destinations
 		//Shortest distance cutoff if we have no distance
 		for (int i = 1; i < numScores; ++i)
 		{
-			// Drops candidates whose score is more than cuffoff times the best; 1.3 means within
+			// Drops candidates whose score is more than cutoff times the best; 1.3 means within
 			// 30 percent.
-			if (maxes[i] > (maxes[0] * cuffoff))
+			if (maxes[i] > (maxes[0] * cutoff))
 				chosen[i] = -1;
 		}
 		
@@ -428,17 +428,17 @@ public class Destinations
 	
 	public void DeleteNearestTo(Vector3 pos)
 	{
-		float maxSqr = 1000000000000.0f;
+		float bestDist = 1000000000000.0f;
 		int bestIdx = -1;
 		
 		for (int i = 0; i < destPositions.Length; ++i)
 		{
 			Vector3 diff = destPositions[i] - pos;
-			float sqr = diff.magnitude;
-			if (sqr < maxSqr)
+			float dist = diff.magnitude;
+			if (dist < bestDist)
 			{
 				bestIdx = i;
-				maxSqr = sqr;
+				bestDist = dist;
 			}
 		}
 		
@@ -458,17 +458,16 @@ public class Destinations
 			pressTimer -= elapsed;
 		else if (game.LOCAL_DESTINATIONS)
 		{
-			// Jump adds a START point, Fire2 a CHOICE point and Fire3 a plain one; the names of
-			// the locals do not match these flags.
-			bool createCheck = (Input.GetAxis("Fire3") > 0.5f);
-			bool createSimple = (Input.GetAxis("Jump") > 0.5f);
-			bool createStart = (Input.GetAxis("Fire2") > 0.5f);
+			// Jump adds a START point, Fire2 a CHOICE point and Fire3 a plain one.
+			bool createSimple = (Input.GetAxis("Fire3") > 0.5f);
+			bool createStart = (Input.GetAxis("Jump") > 0.5f);
+			bool createChoice = (Input.GetAxis("Fire2") > 0.5f);
 			bool destroyer = false;
 			if (Input.GetKeyDown(KeyCode.D))
 				destroyer = true;
 			
 			
-			if (createSimple)
+			if (createStart)
 			{
 				StopRenderAll();
 				SaveAddDestinations(GameControlManager.carValues.position, GameControlManager.carValues.eulerRotation, FLAG_START);
@@ -476,7 +475,7 @@ public class Destinations
 				StartRenderAll();
 				pressTimer = 2;
 			}
-			else if (createStart)
+			else if (createChoice)
 			{
 				StopRenderAll();
 				SaveAddDestinations(GameControlManager.carValues.position, GameControlManager.carValues.eulerRotation, FLAG_CHOICE);
@@ -484,7 +483,7 @@ public class Destinations
 				StartRenderAll();
 				pressTimer = 2;
 			}
-			else if (createCheck)
+			else if (createSimple)
 			{
 				StopRenderAll();
 				SaveAddDestinations(GameControlManager.carValues.position, GameControlManager.carValues.eulerRotation, 0);

@@ -841,15 +841,15 @@ public class MainScreen : GameScreen
 				// Points are the square of the tenths, capped at 35. Longer jumps add a linear
 				// multiplier instead. For example, 2.0 seconds gives 20 * 20 = 400, and 5.0
 				// seconds gives 35 * 35 * (50 / 35) = 1750.
-				int		time = tenAirTime;
+				int		cappedTime = tenAirTime;
 				
-				if ( time > limit )
+				if ( cappedTime > limit )
 				{
 					mult = (float)tenAirTime / (float)limit;
-					time = limit;
+					cappedTime = limit;
 				}
 				
-				int		score = time * time;
+				int		score = cappedTime * cappedTime;
 				
 				string	qresult = string.Empty;
 				bool	isBig = false;
