@@ -92,8 +92,7 @@ public class Collectables
 			return;
 		}
 		
-		string currentLine;
-		currentLine = reader.ReadLine();
+		string currentLine = reader.ReadLine();
 		// File layout: a count line, then per entry an index line, two vectors read by
 		// game.ReadVector3, and a flags line.
 		int numPositions = System.Convert.ToInt32(currentLine);
@@ -243,8 +242,7 @@ public class Collectables
 		Explosion.Create(collectPositions[idx], new Vector3(0.0f, 0.0f, 0.0f), Explosion.Type.Medium);
 		
 		GameControlManager.Explode = UnityEngine.Random.Range(1, 8);
-		// Works out to 0.5 seconds.
-		game.mainScreen.explosionTimer = 1.0f - 0.5f;
+		game.mainScreen.explosionTimer = 0.5f;
 		
 		if (game.mainScreen.airTime > 0.5f)
 			game.mainScreen.chain++; //as well for collectables
@@ -271,12 +269,8 @@ public class Collectables
 			pressTimer -= elapsed;
 		else if (game.LOCAL_COLLECABLES)
 		{
-			bool creator = false;
-			bool destroyer = false;
-			if (Input.GetKeyDown(KeyCode.B))
-				creator = true;
-			else if (Input.GetKeyDown(KeyCode.D))
-				destroyer = true;
+			bool creator = Input.GetKeyDown(KeyCode.B);
+			bool destroyer = Input.GetKeyDown(KeyCode.D);
 			
 			if (creator)
 			{

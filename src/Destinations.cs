@@ -127,8 +127,7 @@ public class Destinations
 			return;
 		}
 		
-		string currentLine;
-		currentLine = reader.ReadLine();
+		string currentLine = reader.ReadLine();
 		int numPositions = System.Convert.ToInt32(currentLine);
 		destPositions = new Vector3[numPositions];
 		destEuler = new Vector3[numPositions];
@@ -462,9 +461,7 @@ public class Destinations
 			bool createSimple = (Input.GetAxis("Fire3") > 0.5f);
 			bool createStart = (Input.GetAxis("Jump") > 0.5f);
 			bool createChoice = (Input.GetAxis("Fire2") > 0.5f);
-			bool destroyer = false;
-			if (Input.GetKeyDown(KeyCode.D))
-				destroyer = true;
+			bool destroyer = Input.GetKeyDown(KeyCode.D);
 			
 			
 			if (createStart)

@@ -429,11 +429,11 @@ public class MainScreen : GameScreen
 
 		if ( air > 5 )
 		{
-			txt = "Air Time: " + (float)air/10.0f;
+			txt = "Air Time: " + air / 10.0f;
 		}
 		else if ( skid > 5 )
 		{
-			txt = "Skid Time: " + (float)skid/10.0f;
+			txt = "Skid Time: " + skid / 10.0f;
 		}
 
 		return( txt );
@@ -665,9 +665,7 @@ public class MainScreen : GameScreen
 			{
 				TextRequest	tex = PopTextRequest();
 
-				SlideText	st = new SlideText( this, tex.text );
-
-				slideInfo = st;
+				slideInfo = new SlideText( this, tex.text );
 			}
 		}
 	}
@@ -781,9 +779,8 @@ public class MainScreen : GameScreen
 
 				// Turns the car's forward axis (+Z) toward the flat direction to the checkpoint.
 				Quaternion	newRot = Quaternion.FromToRotation( new Vector3( 0.0f, 0.0f, 1.0f ), dirVec );
-				Vector3	newEul = newRot.eulerAngles;
 				
-				GameControlManager.carValues.eulerRotation = newEul;
+				GameControlManager.carValues.eulerRotation = newRot.eulerAngles;
 				GameControlManager.carValues.position = game.dest.lastCheckPos;
 			}
 
@@ -845,7 +842,7 @@ public class MainScreen : GameScreen
 				
 				if ( cappedTime > limit )
 				{
-					mult = (float)tenAirTime / (float)limit;
+					mult = (float)tenAirTime / limit;
 					cappedTime = limit;
 				}
 				
